@@ -1,5 +1,4 @@
 using UnityEngine;
-using Managers;
 
 /// <summary>
 /// Node of a per-segment doubly-linked list; segments bracket their balls with null sentinel nodes.
@@ -184,7 +183,7 @@ public class BallDriver : SegmentElement
             ball.StartExploding(multiplier, explosionBallColor);
         }
 
-        SoundManager.PlayMatch3Clip();
+        Managers.SoundManager.PlayMatch3Clip();
     }
 
     public void StartExplosionIfColorMatches(float multiplier = 1)

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Managers;
 using UnityEngine;
 
 public class GameController : MonoBehaviour
@@ -48,7 +47,7 @@ public class GameController : MonoBehaviour
 
     public void LoadLevel(int levelId)
     {
-        levelController.LoadLevel(LevelDataManager.GetLevel(levelId));
+        levelController.LoadLevel(Managers.LevelDataManager.GetLevel(levelId));
     }
     
     private void Debug_LogFPS()
@@ -62,7 +61,7 @@ public class GameController : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.D))
         {
-            PlayerManager.diamondCount.Value += 10;
+            Managers.PlayerManager.diamondCount.Value += 10;
         }
     }
 }

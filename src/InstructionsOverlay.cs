@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Managers;
 using DG.Tweening;
 
 /// <summary>
@@ -38,7 +37,7 @@ public class InstructionsOverlay : MonoBehaviour
         contentObj.gameObject.SetActive(true);
         backButtonImage.color = backButtonImage.color.WithAlpha(0);
 
-        instructionsText.text = LocalizationManager.GetInstructions();
+        instructionsText.text = Managers.LocalizationManager.GetInstructions();
 
         // All three tweens start together at time 0; the content slide runs longest at 0.7s.
         DOTween.Sequence()

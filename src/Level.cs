@@ -72,7 +72,7 @@ public class LevelPathData
     [NonSerialized] public float Length;
 
     [NonSerialized] public List<PathObstacleData> logObstacles;
-    [NonSerialized] public List<(PathObstacleData, PathObstacleData)> teethObstacleEdgePairs;
+    [NonSerialized] public List<(PathObstacleData first, PathObstacleData second)> teethObstacleEdgePairs;
 
     /// <summary>
     /// Fills in each point's distance along the path, places the obstacles, and splits them into

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Managers;
 
 /// <summary>
 /// Grid cell for one level. Its look comes from PlayerManager.levelStatuses: -1 is locked, 0 is
@@ -75,10 +74,10 @@ public class LevelButton : MonoBehaviour
     public void HandeClick()
     {
         // Locked levels ignore clicks.
-        if (PlayerManager.levelStatuses[levelId].Value == -1)
+        if (Managers.PlayerManager.levelStatuses[levelId].Value == -1)
             return;
 
-        SoundManager.PlayButtonClip();
+        Managers.SoundManager.PlayButtonClip();
 
         // The level loads at the peak of the press scale-up, and the scale-down plays afterwards.
         DOTween.Sequence()
@@ -86,16 +85,16 @@ public class LevelButton : MonoBehaviour
             .AppendCallback(() =>
             {
                 GameController.Instance.LoadLevel(levelId);
-                NavigationManager.HideMenu();
+                Managers.NavigationManager.HideMenu();
 
-                MusicManager.PlayGameplayMusic();
+                Managers.MusicManager.PlayGameplayMusic();
             })
             .Append(iconImage.transform.DOScale(1f, 0.2f));
     }
 
     private void ResetUI()
     {
-        var progress = PlayerManager.levelStatuses[levelId].Value;
+        var progress = Managers.PlayerManager.levelStatuses[levelId].Value;
 
         // Locked: lock icon only, with no number, ring or stars.
         if (progress == -1)

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using DG.Tweening;
-using Managers;
 
 /// <summary>
 /// Runs one level: it keeps score and colour use, and handles pause and the end of the level. It is
@@ -164,8 +163,8 @@ public class LevelController : MonoBehaviour
         gameOverlay.HidePauseMenu()
             .InsertCallback(0.3f, () =>
             {
-                MusicManager.PlayMenuMusic();
-                NavigationManager.NavigateToMainMenu();
+                Managers.MusicManager.PlayMenuMusic();
+                Managers.NavigationManager.NavigateToMainMenu();
             });
     }
 
@@ -174,8 +173,8 @@ public class LevelController : MonoBehaviour
         gameOverlay.HideSuccessMenu()
             .InsertCallback(0.3f, () =>
             {
-                MusicManager.PlayMenuMusic();
-                NavigationManager.NavigateToMainMenu();
+                Managers.MusicManager.PlayMenuMusic();
+                Managers.NavigationManager.NavigateToMainMenu();
             });
     }
 
@@ -252,7 +251,7 @@ public class LevelController : MonoBehaviour
             return;
 
         levelProgressData.levelFailed = true;
-        SoundManager.PlayFailClip();
+        Managers.SoundManager.PlayFailClip();
         gameOverlay.FadeOnFailure(ResetLevel);
     }
 
@@ -268,7 +267,7 @@ public class LevelController : MonoBehaviour
 
         var sequence = DOTween.Sequence();
 
-        SoundManager.PlaySuccessClip();
+        Managers.SoundManager.PlaySuccessClip();
 
         // Each remaining path point is worth 20 points and appears 0.08s after the one before.
         // Every path starts at 0.15s, so paths play at the same time.
@@ -309,20 +308,20 @@ public class LevelController : MonoBehaviour
             if (levelProgressData.score >= levelData.requiredScores[2])
                 status = 3;
 
-            var levelStatus = PlayerManager.levelStatuses[levelData.index];
+            var levelStatus = Managers.PlayerManager.levelStatuses[levelData.index];
             // A replay only raises the stored stars and never lowers them.
             if (levelStatus.Value < status)
                 levelStatus.Value = status;
 
             // The next level is unlocked only if it was locked, so stars already earned on it are
             // not reset.
-            var nextLevelStatus = PlayerManager.levelStatuses[levelData.index + 1];
+            var nextLevelStatus = Managers.PlayerManager.levelStatuses[levelData.index + 1];
             if (nextLevelStatus.Value == -1)
                 nextLevelStatus.Value = 0;
 
             // One diamond for each full 100 points; 250 points gives 2.
             var diamondCount = levelProgressData.score / 100;
-            PlayerManager.diamondCount.Value += diamondCount;
+            Managers.PlayerManager.diamondCount.Value += diamondCount;
 
             // The next-level option is offered only below index 59.
             gameOverlay.ShowSuccessMenu(status, levelProgressData.score, diamondCount, levelData.index < 59);
@@ -337,7 +336,7 @@ public class LevelController : MonoBehaviour
         if (!player.CanSwitchToAbilityBall)
             return false;
 
-        PlayerManager.abilityCounts[ballType].Value -= 1;
+        Managers.PlayerManager.abilityCounts[ballType].Value -= 1;
         player.SwitchToAbilityBall(ballType);
         return true;
     }

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using GameBoard;
+using static GameBoard;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Managers;
 
 /// <summary>
 /// Opens on the page that holds the first level with status 0 (unlocked, not cleared). If no level
@@ -16,7 +15,7 @@ public class LevelSelectScreen : MonoBehaviour
         // 20 is the number of levels on each page, the same as the 5×4 grid in LevelSelectPage.
         for (int i = 0; i < 20 * pageSelector.PageCount; i++)
         {
-            if (PlayerManager.levelStatuses[i].Value == 0)
+            if (Managers.PlayerManager.levelStatuses[i].Value == 0)
             {
                 selectedPrevLevel = i;
                 break;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Managers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,7 +26,7 @@ public class PauseMenu : MonoBehaviour
     {
         fadeObj.color = fadeObj.color.WithAlpha(0.7f);
         menuObj.anchoredPosition = finalPosition.anchoredPosition;
-        titleText.text = LocalizationManager.GetPAUSE();
+        titleText.text = Managers.LocalizationManager.GetPAUSE();
     }
     
     public Sequence AnimateShow()
@@ -39,7 +38,7 @@ public class PauseMenu : MonoBehaviour
                 // starts from the hidden state.
                 fadeObj.color = fadeObj.color.WithAlpha(0f);
                 menuObj.anchoredPosition = startPosition.anchoredPosition;
-                titleText.text = LocalizationManager.GetPAUSE();
+                titleText.text = Managers.LocalizationManager.GetPAUSE();
             })
             .Append(fadeObj.DOFade(0.7f, 0.2f))
             .Insert(0f, menuObj.DOAnchorPos(finalPosition.anchoredPosition, 0.7f, false).SetEase(Ease.OutBack));

@@ -3,12 +3,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public struct FiredBallData
-{
-  public Ball ball;
-  public Vector2 direction;
-}
-
 public class Player : MonoBehaviour
 {
   [SerializeField] private Transform primaryBallPosition;

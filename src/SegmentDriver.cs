@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Managers;
 
 /// <summary>
 /// A run of touching balls; segments form their own doubly-linked list headed by a
@@ -290,7 +289,7 @@ public abstract class SegmentDriver
             }
         }
 
-        SoundManager.PlayMatch3Clip();
+        Managers.SoundManager.PlayMatch3Clip();
     }
 
     // enumerate

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using Managers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -61,8 +60,8 @@ public class SuccessMenu : MonoBehaviour
                 // hidden stars.
                 fadeObj.color = fadeObj.color.WithAlpha(0f);
                 menuObj.anchoredPosition = startPosition.anchoredPosition;
-                titleText.text = LocalizationManager.GetSUCCESS();
-                scoreTitleText.text = LocalizationManager.GetSCORE() + ":";
+                titleText.text = Managers.LocalizationManager.GetSUCCESS();
+                scoreTitleText.text = Managers.LocalizationManager.GetSCORE() + ":";
                 SetScoreText(0);
                 SetDiamondsText(0);
                 foreach (var starImage in starImages)
@@ -86,7 +85,7 @@ public class SuccessMenu : MonoBehaviour
                     // One particle system is shared, moved to each star before emitting.
                     starParticleSystem.transform.position = starImage.gameObject.transform.position;
                     starParticleSystem.Emit(8);
-                    SoundManager.PlayStarClip();
+                    Managers.SoundManager.PlayStarClip();
                 })
                 .Insert(timeOffset, starImage.gameObject.transform.DOScale(1f, 0.3f).SetEase(Ease.OutBack));
         }
