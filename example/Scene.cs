@@ -183,10 +183,10 @@ public class Scene
         var levelSelect = Screen(menu, "LevelSelectScreen");
         var buttonPrefab = Ui("LevelButton", prefabs.transform, new Vector2(180, 180), new Vector2(0, 1), new Vector2(0, 1));
         Add<CanvasGroup>(buttonPrefab);
-        Add<LevelButton>(buttonPrefab, ("iconImage", Image("Icon", buttonPrefab.transform, "level", pos: new Vector2(90, -90)).GetComponent<Image>()),
-            ("lockImage", Image("Lock", buttonPrefab.transform, "lock", pos: new Vector2(90, -90)).GetComponent<Image>()), ("ringImage", Image("Ring", buttonPrefab.transform, "ring", pos: new Vector2(90, -90)).GetComponent<Image>()),
-            ("levelNumberText", Text("Number", buttonPrefab.transform, "", new Vector2(90, -90))),
-            ("starImages", Enumerable.Range(0, 3).Select(i => Image("Star" + (i + 1), buttonPrefab.transform, "star", pos: new Vector2(40 + 50 * i, -160)).GetComponent<Image>()).ToList()),
+        Add<LevelButton>(buttonPrefab, ("iconImage", Image("Icon", buttonPrefab.transform, "level", pos: Vector2.zero).GetComponent<Image>()),
+            ("lockImage", Image("Lock", buttonPrefab.transform, "lock", pos: Vector2.zero).GetComponent<Image>()), ("ringImage", Image("Ring", buttonPrefab.transform, "ring", pos: Vector2.zero).GetComponent<Image>()),
+            ("levelNumberText", Text("Number", buttonPrefab.transform, "", Vector2.zero)),
+            ("starImages", Enumerable.Range(0, 3).Select(i => Image("Star" + (i + 1), buttonPrefab.transform, "star", pos: new Vector2(-50 + 50 * i, -70)).GetComponent<Image>()).ToList()),
             ("levelUncompletedSprite", new Sprite("level_uncompleted")), ("levelCompletedSprite", new Sprite("level_completed")));
         var page = Ui("LevelSelectPage", levelSelect.transform, new Vector2(800, 1000), pos: new Vector2(0, 100));
         Add<LevelSelectPage>(page, ("levelButtonPrefab", buttonPrefab.GetComponent<LevelButton>()));
