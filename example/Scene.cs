@@ -135,6 +135,7 @@ public class Scene
         }
         var scoreEffects = Child("ScoreEffects", overlay);
         Add<ScoreEffects>(scoreEffects, ("scoreEffectTextPrefab", Text("ScoreEffect", prefabs.transform, "", Vector2.zero)));
+        var raycastBlock = Blocker(Stretch(Image("RaycastBlock", overlay, "", 0)));
         var failureFade = Blocker(Stretch(Image("FailureFade", overlay, "fade", 0)));
         var pauseMenu = Menu<PauseMenu>("PauseMenu", overlay, out var pauseContent, ("Resume", () => LevelController.Instance.ResumeFromPause()),
             ("Reload", () => LevelController.Instance.ReloadLevelFromPause()), ("Menu", () => LevelController.Instance.GoToMenuFromPause()));
@@ -144,7 +145,6 @@ public class Scene
             ("starParticleSystem", Add<ParticleSystem>(Child("StarParticles", successContent))),
             ("scoreTitleText", Text("ScoreTitle", successContent, "", new Vector2(-150, 100))), ("scoreText", Text("Score", successContent, "", new Vector2(150, 100))),
             ("diamondsText", Text("Diamonds", successContent, "", new Vector2(0, 0))), ("nextButtonObj", Buttons.First(b => b.name == "Next").obj));
-        var raycastBlock = Blocker(Stretch(Image("RaycastBlock", overlay, "", 0)));
         var gameOverlay = Add<GameOverlay>(overlay.gameObject, ("banner", banner.GetComponent<Banner>()), ("failureFade", failureFade.GetComponent<Image>()),
             ("pauseMenu", pauseMenu), ("successMenu", successMenu), ("scoreEffects", scoreEffects.GetComponent<ScoreEffects>()), ("raycastBlockObj", raycastBlock));
 

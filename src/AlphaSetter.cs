@@ -38,12 +38,15 @@ public class AlphaSetter : MonoBehaviour
         foreach (var value in channels.Values)
             product *= value;
 
+        // A renderer destroyed with the board of the previous load is skipped.
         if (spriteRenderer != null)
         {
             spriteRenderer.color = spriteRenderer.color.WithAlpha(startAlpha * product);
-            return;
         }
-        lineRenderer.startColor = lineRenderer.startColor.WithAlpha(startAlpha * product);
-        lineRenderer.endColor = lineRenderer.endColor.WithAlpha(endAlpha * product);
+        else if (lineRenderer != null)
+        {
+            lineRenderer.startColor = lineRenderer.startColor.WithAlpha(startAlpha * product);
+            lineRenderer.endColor = lineRenderer.endColor.WithAlpha(endAlpha * product);
+        }
     }
 }
