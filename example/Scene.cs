@@ -17,7 +17,6 @@ public class Scene
     public Player Player;
 
     readonly List<GameObject> roots = new List<GameObject>();
-    float canvasScale;
 
     /// <summary>
     /// Unloads whatever was there, builds the scene under inactive roots, sets the serialized
@@ -258,8 +257,6 @@ public class Scene
         Add<MusicManager>(managers, ("audioSource", Add<AudioSource>(Child("Music", managers.transform), ("loop", true))),
             ("menuClip", Clip("menu_music", 60)), ("gameplayClip", Clip("gameplay_music", 60)));
         Add<LocalizationManager>(managers);
-        roots.Remove(managers);
-        roots.Insert(1, managers);
     }
 
     static BallColor BallColorOf(string name, BallType type, Color color) => new BallColor { name = name, type = type, color = color };
@@ -376,7 +373,7 @@ public class Scene
     /// Adds the component and sets its serialized fields, as the scene file would.
     /// </summary>
     static T Add<T>(GameObject obj, params (string field, object value)[] fields) where T : Component =>
-        Set(obj.GetComponent<T>() is T existing && typeof(T) == typeof(CanvasGroup) ? existing : obj.AddComponent<T>(), fields);
+        Set(obj.AddComponent<T>(), fields);
 
     static T Set<T>(T component, params (string field, object value)[] fields)
     {
