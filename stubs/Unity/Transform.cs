@@ -36,7 +36,6 @@ namespace UnityEngine
             if (wasActive != gameObject.activeInHierarchy) gameObject.Activate(!wasActive);
         }
 
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
