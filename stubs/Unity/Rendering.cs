@@ -139,7 +139,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
     }
 
     public static class Physics2D
@@ -160,7 +159,7 @@ namespace UnityEngine
                 if (distance >= 0 && distance < bestDistance && collider.OverlapPoint(point))
                 {
                     bestDistance = distance;
-                    best = new RaycastHit2D { collider = collider, point = point };
+                    best = new RaycastHit2D { collider = collider };
                 }
             }
             return best;
