@@ -15,6 +15,14 @@ public class AlphaSetter : MonoBehaviour
 
     private void Awake()
     {
+        CaptureRenderer();
+    }
+
+    /// <summary>
+    /// Runs once; the fader also reaches objects that were never active, so before their Awake.
+    /// </summary>
+    private void CaptureRenderer()
+    {
         if (captured)
             return;
         captured = true;
@@ -31,8 +39,7 @@ public class AlphaSetter : MonoBehaviour
 
     public void SetChannel(string channel, float alpha)
     {
-        // Setters on inactive objects have not had Awake yet.
-        Awake();
+        CaptureRenderer();
         channels[channel] = alpha;
         var product = 1f;
         foreach (var value in channels.Values)
