@@ -125,7 +125,10 @@ public class LevelButton : MonoBehaviour
                 ringTween.Kill(true);
             // Scale is reset so each new pulse starts from 1.
             ringImage.gameObject.transform.localScale = Vector3.one;
-            ringTween = DOTween.Sequence()
+            // A kill made inside a tween callback ends the old pulse later, so its OnKill clears
+            // ringTween only while it still holds that pulse.
+            Tween pulse = null;
+            pulse = ringTween = DOTween.Sequence()
                 .Append(ringImage.gameObject.transform.DOScale(1.12f, 1.1f)
                     .SetEase(Ease.InOutCubic))
                 .Append(ringImage.gameObject.transform.DOScale(1f, 1.1f)
@@ -134,7 +137,8 @@ public class LevelButton : MonoBehaviour
                 .SetLoops(-1, LoopType.Restart)
                 .OnKill(() =>
                 {
-                    ringTween = null;
+                    if (ringTween == pulse)
+                        ringTween = null;
                 });
 
             levelNumberText.gameObject.SetActive(true);

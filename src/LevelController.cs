@@ -165,7 +165,8 @@ public class LevelController : MonoBehaviour
             {
                 Managers.MusicManager.PlayMenuMusic();
                 Managers.NavigationManager.NavigateToMainMenu();
-            });
+            })
+            .AppendCallback(ReleaseLevelDriver);
     }
 
     public void GoToMenuFromSuccess()
@@ -175,7 +176,18 @@ public class LevelController : MonoBehaviour
             {
                 Managers.MusicManager.PlayMenuMusic();
                 Managers.NavigationManager.NavigateToMainMenu();
-            });
+            })
+            .AppendCallback(ReleaseLevelDriver);
+    }
+
+    /// <summary>
+    /// The level is left for the menu: its balls go back to the pool once the menu covers the board,
+    /// so no driver is left for the finalizers.
+    /// </summary>
+    private void ReleaseLevelDriver()
+    {
+        levelDriver?.ReleaseResources();
+        levelDriver = null;
     }
 
     public void ReloadLevelFromSuccess()

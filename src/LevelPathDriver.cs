@@ -79,7 +79,7 @@ public class LevelPathDriver
             // searched for instead.
             if (lastSegment.IsRemoved)
             {
-                while (lastSegment.previousSegment?.IsRemoved == true)
+                while (lastSegment?.IsRemoved == true)
                 {
                     lastSegment = lastSegment.previousSegment;
                 }

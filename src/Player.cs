@@ -17,6 +17,7 @@ public class Player : MonoBehaviour
   private Tween reloadTween;
   private Tween switchBallsTween;
   private Tween laserTween;
+  private Tween initTween;
 
   private static float transitionTime = 0.3f;
 
@@ -46,6 +47,9 @@ public class Player : MonoBehaviour
       switchBallsTween.Kill(true);
     if (laserTween != null)
       laserTween.Kill(true);
+    // The delayed start of an earlier Init must not create balls as well.
+    if (initTween != null)
+      initTween.Kill();
     
     if (primaryBall != null)
     {
@@ -85,7 +89,7 @@ public class Player : MonoBehaviour
     this.OnLaserAbility = OnLaserAbility;
 
     // The balls appear only after the level's initial delay. The first ball may take any colour.
-    DOTween.Sequence()
+    initTween = DOTween.Sequence()
       .AppendInterval(LevelDriver.initialDelay)
       .AppendCallback(() =>
       {
@@ -284,7 +288,8 @@ public class Player : MonoBehaviour
     // The fired ball is handed to the callback, and from here the player no longer holds or
     // reclaims it.
     OnBallFired?.Invoke(data);
-    OnAbilityBallUsed?.Invoke(primaryBall.ballColor.type);
+    if (primaryBall.ballColor.type != BallType.Normal)
+      OnAbilityBallUsed?.Invoke(primaryBall.ballColor.type);
     primaryBall = null;
     
     Reload();

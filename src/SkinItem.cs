@@ -52,7 +52,7 @@ public class SkinItem : MonoBehaviour
         }
         else
         {
-            purchaseButton.SetActive(true);
+            purchaseButton.SetActive(false);
             activateButton.gameObject.SetActive(true);
             lockObj.SetActive(false);
 

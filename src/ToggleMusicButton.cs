@@ -21,7 +21,7 @@ public class ToggleMusicButton : MonoBehaviour
         ResetUI();
     }
 
-    private void OnDestroy()
+    private void OnDisable()
     {
         if (Managers.IsActive)
         {

@@ -21,7 +21,7 @@ public class ToggleSoundsButton : MonoBehaviour
         ResetUI();
     }
 
-    private void OnDestroy()
+    private void OnDisable()
     {
         if (Managers.IsActive)
         {

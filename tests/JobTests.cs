@@ -124,6 +124,10 @@ public class JobTests : GameTest
         var before = chain[0].transform.position;
         Run("wait 1");
         Assert.True((chain[0].transform.position - before).magnitude > 0.5f);
+        // Two clicks on the level before it has loaded: the frog is loaded once, no ball is left over.
+        Session = new Session(Output);
+        Run("wait 1", "click Play", "wait 1", "click Level1", "click Level1", "wait 2");
+        Assert.Equal(3, Chain().Length);
     }
 
     [Fact]
@@ -208,6 +212,9 @@ public class JobTests : GameTest
         Assert.True(LevelController.Instance.IsPaused);
         Run("foreground", "key Escape", "wait 1");
         Assert.False(LevelController.Instance.IsPaused);
+        // Menu leaves the level: its chain goes back to the pool.
+        Assert.Contains("[click Play]", Run("click Pause", "wait 1", "click Menu", "wait 1", "look"));
+        Assert.Empty(Chain());
     }
 
     [Fact]
@@ -219,6 +226,8 @@ public class JobTests : GameTest
         Assert.True(Prefs.purchasedSkins[2].Value);
         Assert.Equal(2, Prefs.activeSkinId.Value);
         Assert.Equal("frog_skin_2", Frog.sprite.name);
+        Assert.DoesNotContain("[click BuySkin2]", shown);
+        Assert.Contains("[click SelectSkin2]", shown);
         Run("click SelectSkin0");
         Assert.Equal("frog_skin_0", Frog.sprite.name);
     }
