@@ -51,16 +51,16 @@ public class GameBoard : MonoBehaviour
 
     public LoadLevelResult LoadLevel(LevelData level)
     {
-        foreach (var t in pathsParent)
+        foreach (Transform t in pathsParent)
         {
             // Destroy is deferred to the end of the frame, so iterating the children while
             // destroying them does not alter the loop.
-            Destroy(((Transform)t).gameObject);
+            Destroy(t.gameObject);
         }
         
-        foreach (var t in elementsParent)
+        foreach (Transform t in elementsParent)
         {
-            Destroy(((Transform)t).gameObject);
+            Destroy(t.gameObject);
         }
         
         var obstaclesColliders = new List<CustomCollider>();

@@ -288,12 +288,10 @@ public class LevelController : MonoBehaviour
             var delay = 0.15f;
             foreach (var point in points)
             {
-                // The point is copied so each callback holds its own value.
-                var localPoint = point;
                 sequence.InsertCallback(delay, () =>
                 {
                     var deltaScore = 20;
-                    var position = GameController.Instance.gameScaler.TransformPoint(localPoint);
+                    var position = GameController.Instance.gameScaler.TransformPoint(point);
                     var emitParams = new ParticleSystem.EmitParams
                     {
                         position = position,

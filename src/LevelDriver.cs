@@ -150,13 +150,9 @@ public class LevelDriver
                     && hit.scalarPos < minDist)
                 {
                     minDist = hit.scalarPos;
-                    // Copies are captured so the lambda refers to this hit, not to whatever the
-                    // loop variables hold when it finally runs.
-                    FiredBallData fB = firedBall;
-                    BallDriver oB = marble;
                     minFunc = () =>
                     {
-                        levelPath.InsertFiredBall(fB, oB);
+                        levelPath.InsertFiredBall(firedBall, marble);
                     };
                 }
             }

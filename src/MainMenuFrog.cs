@@ -12,7 +12,7 @@ public class MainMenuFrog : MonoBehaviour
         // Aspect 0.5625 (9:16) gives t=0 and 0.75 (3:4) gives t=1, clamped outside that range. A
         // 0.66 aspect gives t≈0.53 and a scale of about 0.84, so the frog shrinks on wider
         // screens.
-        float t = Mathf.InverseLerp(0.5625f, 0.75f, (float)Screen.width / (float)Screen.height);
+        float t = Mathf.InverseLerp(0.5625f, 0.75f, (float)Screen.width / Screen.height);
         float scale = Mathf.Lerp(1f, 0.7f, t);
         transform.localScale = new Vector3(scale, scale, 1);
 

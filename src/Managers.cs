@@ -30,8 +30,7 @@ public static class Managers
     {
         // Returns null when the tagged object lacks the component. Throws if no object carries the
         // tag.
-        var manager = ManagersObject.GetComponent<T>();
-        return manager;
+        return ManagersObject.GetComponent<T>();
     }
 
     static PlayerManager playerManager;

@@ -49,7 +49,7 @@ public class PlayerManager : MonoBehaviour
   {
     private Dictionary<BallType, PlayerSetting<int>> data = new Dictionary<BallType, PlayerSetting<int>>();
 
-    private string GetName(BallType ballType) => $"ability[{ballType.ToString()}]";
+    private string GetName(BallType ballType) => $"ability[{ballType}]";
     
     public PlayerSetting<int> this[BallType ballType]
     {
