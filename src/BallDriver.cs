@@ -188,27 +188,27 @@ public class BallDriver : SegmentElement
 
     public void StartExplosionIfColorMatches(float multiplier = 1)
     {
-        BallDriver ball0 = this;
-        BallDriver ball1 = this;
+        BallDriver firstBall = this;
+        BallDriver lastBall = this;
         int ballCount = 1;
 
         // Counts the run of equal colour in both directions around this ball; three or more
         // explode.
-        while (ball0.previous is BallDriver previousBall && previousBall.GetColor() == this.GetColor())
+        while (firstBall.previous is BallDriver previousBall && previousBall.GetColor() == this.GetColor())
         {
             ballCount++;
-            ball0 = previousBall;
+            firstBall = previousBall;
         }
 
-        while (ball1.next is BallDriver nextBall && nextBall.GetColor() == this.GetColor())
+        while (lastBall.next is BallDriver nextBall && nextBall.GetColor() == this.GetColor())
         {
             ballCount++;
-            ball1 = nextBall;
+            lastBall = nextBall;
         }
 
         if (ballCount >= 3)
         {
-            StartIntervalExplosion(ball0, ball1, multiplier);
+            StartIntervalExplosion(firstBall, lastBall, multiplier);
         }
     }
 
@@ -218,8 +218,8 @@ public class BallDriver : SegmentElement
     /// </summary>
     public void HandleColorAbilityBall() // should only be called after insertion
     {
-        BallDriver ball0 = this;
-        BallDriver ball1 = this;
+        BallDriver firstBall = this;
+        BallDriver lastBall = this;
 
         BallColor explosionColor = null;
         // previous
@@ -227,9 +227,9 @@ public class BallDriver : SegmentElement
         {
             explosionColor = previousBall.GetColor();
 
-            while (ball0.previous is BallDriver previousBall_ && previousBall_.GetColor() == previousBall.GetColor())
+            while (firstBall.previous is BallDriver previousBall_ && previousBall_.GetColor() == previousBall.GetColor())
             {
-                ball0 = previousBall_;
+                firstBall = previousBall_;
             }
         }
 
@@ -241,14 +241,14 @@ public class BallDriver : SegmentElement
                 explosionColor = nextBall.GetColor();
             }
 
-            while (ball1.next is BallDriver nextBall_ && nextBall_.GetColor() == nextBall.GetColor())
+            while (lastBall.next is BallDriver nextBall_ && nextBall_.GetColor() == nextBall.GetColor())
             {
-                ball1 = nextBall_;
+                lastBall = nextBall_;
             }
         }
 
         // With no neighbours at all, only this ball explodes, with a null colour.
-        StartIntervalExplosion(ball0, ball1, 1, explosionColor);
+        StartIntervalExplosion(firstBall, lastBall, 1, explosionColor);
     }
 
     public void RemoveBall()

@@ -233,18 +233,18 @@ public class LevelPathDriver
         // teeth-obstacles
         if (teethObstacles.Count > 0)
         {
-            using (var pathPartsEnumerator2 = levelPathData.GetLineParts().GetEnumerator())
+            using (var pathPartsEnumerator = levelPathData.GetLineParts().GetEnumerator())
             {
-                pathPartsEnumerator2.MoveNext();
+                pathPartsEnumerator.MoveNext();
 
                 foreach (TeethObstacleDriver teethObstacle in teethObstacles)
                 {
                     (LevelLinePointData, LevelLinePointData) prevPair = (null, null);
-                    (LevelLinePointData, LevelLinePointData) currentPair = pathPartsEnumerator2.Current;
-                    while (teethObstacle.pathPosition > currentPair.Item2.pathPosition && pathPartsEnumerator2.MoveNext())
+                    (LevelLinePointData, LevelLinePointData) currentPair = pathPartsEnumerator.Current;
+                    while (teethObstacle.pathPosition > currentPair.Item2.pathPosition && pathPartsEnumerator.MoveNext())
                     {
                         prevPair = currentPair;
-                        currentPair = pathPartsEnumerator2.Current;
+                        currentPair = pathPartsEnumerator.Current;
                     }
                     LevelLinePointData start = currentPair.Item1;
                     LevelLinePointData end = currentPair.Item2;

@@ -52,10 +52,10 @@ public class NavigationManager : MonoBehaviour
         // Blocks input for the whole hide-then-show sequence, so a second tap cannot start an
         // overlapping transition.
         menuRaycastBlock.SetActive(true);
-        var seq = HideCurrentMenuScreen(false);
-        seq.OnComplete(()=>{
-            var seq1 = ShowMenuScreen(nextScreen);
-            seq1.OnComplete(()=>{
+        var hideSeq = HideCurrentMenuScreen(false);
+        hideSeq.OnComplete(()=>{
+            var showSeq = ShowMenuScreen(nextScreen);
+            showSeq.OnComplete(()=>{
                 menuRaycastBlock.SetActive(false);
             });
         });
@@ -108,8 +108,8 @@ public class NavigationManager : MonoBehaviour
 
     public void HideMenu()
     {
-        var seq = HideCurrentMenuScreen(true);
-        seq.OnComplete(()=>{
+        var hideSeq = HideCurrentMenuScreen(true);
+        hideSeq.OnComplete(()=>{
             currentScreen = null;
         });
     }
