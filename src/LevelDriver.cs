@@ -130,8 +130,8 @@ public class LevelDriver
         //Raycast to find first, and if we have collision, transfer the ball
         Vector2 start = ball.Position;
         Vector2 v = firedBall.direction;
-        // Frame-rate independent step; at speed 20 and 60 fps the ball sweeps about 0.33 units
-        // this frame.
+        // Frame-rate independent step; at speed 18 and 60 fps the ball sweeps 0.3 units this
+        // frame.
         float dist = FiredBallData.speed * Time.deltaTime;
         //Did not collide, just update the position
         Vector2 normalPos = start + v * dist;

@@ -1,5 +1,3 @@
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using UnityEngine;
 using DG.Tweening;
 
