@@ -98,26 +98,24 @@ public class LevelPathDriver
                 if (lastSegment.LastBall.pathPosition > levelPathData.Length + 0.15f)
                 {
                     bool gameOver = true;
+                    // Reversing segments, stationary segments before their first update, and
+                    // segments with inserting or exploding balls do not end the game.
+                    if (lastSegment is ReverseSegmentDriver)
                     {
-                        // Reversing segments, stationary segments before their first update, and
-                        // segments with inserting or exploding balls do not end the game.
-                        if (lastSegment is ReverseSegmentDriver)
+                        gameOver = false;
+                    }
+                    else if (lastSegment is StationarySegmentDriver stationarySegment && !stationarySegment.IsAfterFirstUpdate)
+                    {
+                        gameOver = false;
+                    }
+                    else
+                    {
+                        foreach (BallDriver ball in lastSegment.GetBalls())
                         {
-                            gameOver = false;
-                        }
-                        else if (lastSegment is StationarySegmentDriver stationarySegment && !stationarySegment.IsAfterFirstUpdate)
-                        {
-                            gameOver = false;
-                        }
-                        else
-                        {
-                            foreach (BallDriver ball in lastSegment.GetBalls())
+                            if (ball.isInserting || ball.IsExploding)
                             {
-                                if (ball.isInserting || ball.IsExploding)
-                                {
-                                    gameOver = false;
-                                    break;
-                                }
+                                gameOver = false;
+                                break;
                             }
                         }
                     }
